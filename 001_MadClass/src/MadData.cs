@@ -107,7 +107,11 @@ namespace MadClass
             private Month _maaned;
             private int _aar;
             public List<MadDato> Datoer = new List<MadDato>();
-            public Month Maaned { get; set; }
+            public Month Maaned
+            {
+                get { return _maaned; }
+                set { _maaned = value; }
+            }
 
             public MadListe(string datapath, Month maaned, int aar)
             {

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MadClass;
-using MadClass.MadData;
+using static MadClass.MadData;
+using Day = MadClass.MadData.Day;
 using MadPlan.Properties;
 using System.Windows.Forms;
 using System.Drawing;
@@ -365,13 +366,13 @@ namespace MadPlan
         private void ShowAllDays()
         {
             listView1.Items.Clear();
-            ShowSingleDay(Day.Mandag,"Mandag");
-            ShowSingleDay(Day.Tirsdag, "Tirsdag");
-            ShowSingleDay(Day.Onsdag, "Onsdag");
-            ShowSingleDay(Day.Torsdag, "Torsdag");
-            ShowSingleDay(Day.Fredag, "Fredag");
-            ShowSingleDay(Day.Lørdag, "Lørdag");
-            ShowSingleDay(Day.Søndag, "Søndag");
+            ShowSingleDay(Day.dMandag,"Mandag");
+            ShowSingleDay(Day.dTirsdag, "Tirsdag");
+            ShowSingleDay(Day.dOnsdag, "Onsdag");
+            ShowSingleDay(Day.dTorsdag, "Torsdag");
+            ShowSingleDay(Day.dFredag, "Fredag");
+            ShowSingleDay(Day.dLordag, "Lørdag");
+            ShowSingleDay(Day.dSondag, "Søndag");
         }
 
         private void button8_Click(object sender, EventArgs e)
@@ -425,25 +426,25 @@ namespace MadPlan
             switch (listView1.SelectedItems[0].Index)
             {
                 case 0:
-                    _curday = Day.Mandag;
+                    _curday = Day.dMandag;
                     break;
                 case 1:
-                    _curday = Day.Tirsdag;
+                    _curday = Day.dTirsdag;
                     break;
                 case 2:
-                    _curday = Day.Onsdag;
+                    _curday = Day.dOnsdag;
                     break;
                 case 3:
-                    _curday = Day.Torsdag;
+                    _curday = Day.dTorsdag;
                     break;
                 case 4:
-                    _curday = Day.Fredag;
+                    _curday = Day.dFredag;
                     break;
                 case 5:
-                    _curday = Day.Lørdag;
+                    _curday = Day.dLordag;
                     break;
                 case 6:
-                    _curday = Day.Søndag;
+                    _curday = Day.dSondag;
                     break;
             }
             ShowDay();

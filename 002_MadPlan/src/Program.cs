@@ -19,7 +19,7 @@ namespace MadPlan
 
         public static bool NewVersion()
         {
-            var unc = "http://www.updates.example/download";
+            var unc = Properties.Settings.Default.OpdateringsSti;
             var uu = false;
             var currversion = Application.ProductVersion;
             if (Tools.AutoUpdate.IsNewVersionAvailable(currversion, unc, true, "MadPlan"))

@@ -12,5 +12,14 @@ namespace MadPlan.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://www.updates.example/download")]
+        public string OpdateringsSti {
+            get {
+                return ((string)(this["OpdateringsSti"]));
+            }
+        }
     }
 }
