@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using MadClass;
 using static MadClass.MadData;
 using Day = MadClass.MadData.Day;
 using System.Windows.Forms;
