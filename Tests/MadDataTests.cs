@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using MadPlan;
 using Xunit;
 using static MadClass.MadData;
@@ -42,6 +44,20 @@ namespace MadPlan.Tests
             Assert.Equal(new DateTime(2024, 3, 5), dato.Dato);
             Assert.Equal("Suppe <varm> & brød", dato.Ret);
             Assert.Empty(new MadListe(Sti, Month.mApril, 2024).Datoer);
+
+            var kultur = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("da-DK");
+                igen.Datoer[0].Dato = new DateTime(2024, 3, 25);
+                igen.Save();
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                Assert.Equal(new DateTime(2024, 3, 25), new MadListe(Sti, Month.mMarts, 2024).Datoer[0].Dato);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = kultur;
+            }
         }
 
         [Fact]

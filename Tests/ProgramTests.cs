@@ -101,6 +101,8 @@ namespace MadPlan.Tests
             using (var form = new DagForm())
             {
                 form.Show();
+                Click(form, "button11");
+                Assert.False(File.Exists(Sti + "DagTagdNull.xml"));
                 Find<ListView>(form, "listView1").Items[4].Selected = true;
                 Find<ListView>(form, "fralv").Items[1].Selected = true;
                 Click(form, "button9");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.IO;
@@ -166,10 +167,9 @@ namespace MadClass
                 {
                     ch = doc.CreateNode(XmlNodeType.Element, "MadDato", "");
                     attr = doc.CreateAttribute("Dato");
-                    // Written with the current culture's default format and read back with
-                    // Convert.ToDateTime in the current culture, so a file moved between culture
-                    // settings may not parse and falls into the catch above.
-                    attr.Value = dato.Dato.ToString();
+                    // Written in the sortable ISO 8601 format, which Convert.ToDateTime reads back
+                    // in any culture; files written earlier in the current culture's format still load.
+                    attr.Value = dato.Dato.ToString("s", CultureInfo.InvariantCulture);
                     ch.Attributes.Append(attr);
                     // CDATA keeps the dish name as written even when it contains markup
                     // characters.

@@ -352,6 +352,8 @@ namespace MadPlan
 
         private void Save()
         {
+            if (_curday == Day.dNull)
+                return;
             var mydagtag = new DagTag(Program.datapath,_curday);
             mydagtag.Tags.Clear();
             foreach (ListViewItem fortl in tillv.Items)
@@ -397,7 +399,7 @@ namespace MadPlan
 
         private void button9_Click(object sender, EventArgs e)
         {
-            if (fralv.SelectedItems.Count < 0)
+            if (fralv.SelectedItems.Count == 0)
                 return;
             foreach (ListViewItem fortl in fralv.SelectedItems)
             {
@@ -409,7 +411,7 @@ namespace MadPlan
 
         private void button10_Click(object sender, EventArgs e)
         {
-            if (tillv.SelectedItems.Count < 0)
+            if (tillv.SelectedItems.Count == 0)
                 return;
             foreach (ListViewItem fortl in tillv.SelectedItems)
             {
