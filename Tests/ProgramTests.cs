@@ -46,7 +46,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J1_NewVersion_is_false_without_a_newer_version_at_the_update_location()
+        public void NewVersion_is_false_without_a_newer_version_at_the_update_location()
         {
             File.WriteAllText(Sti + "MadPlan.version", Application.ProductVersion);
             Settings.Default["OpdateringsSti"] = Sti;
@@ -56,7 +56,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J2_a_dish_set_on_a_date_is_in_the_month_file()
+        public void A_dish_set_on_a_date_is_in_the_month_file()
         {
             var retter = new MadRetter(Sti);
             retter.Madretter.Add(new MadRet { Navn = "Frikadeller" });
@@ -80,7 +80,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J2_stepping_twelve_months_turns_the_year()
+        public void Stepping_twelve_months_turns_the_year()
         {
             using (var form = OpenMain("Madplan"))
             {
@@ -95,7 +95,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J3_a_tag_moved_to_a_day_in_DagForm_is_in_that_days_file()
+        public void A_tag_moved_to_a_day_in_DagForm_is_in_that_days_file()
         {
             SaveTags("Fisk", "Kød");
             using (var form = new DagForm())
@@ -113,7 +113,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J4_a_tag_added_is_in_MadTag_xml_with_the_next_key()
+        public void A_tag_added_is_in_MadTag_xml_with_the_next_key()
         {
             using (var form = OpenMain("Nøgler"))
             {
@@ -130,7 +130,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J5_an_ingredient_added_is_in_Ingred_xml_with_the_next_key()
+        public void An_ingredient_added_is_in_Ingred_xml_with_the_next_key()
         {
             using (var form = OpenMain("Ingredienser"))
             {
@@ -147,7 +147,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J6_a_dish_with_a_tag_and_an_ingredient_is_saved_and_loads_back()
+        public void A_dish_with_a_tag_and_an_ingredient_is_saved_and_loads_back()
         {
             SaveTags("Fisk", "Pasta");
             var ingred = new Ingred(Sti);
@@ -174,7 +174,7 @@ namespace MadPlan.Tests
         }
 
         [Fact]
-        public void J7_a_day_with_tags_offers_only_dishes_with_one_of_them()
+        public void A_day_with_tags_offers_only_dishes_with_one_of_them()
         {
             SaveTags("Fisk", "Kød");
             var retter = new MadRetter(Sti);
