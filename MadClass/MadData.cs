@@ -10,7 +10,7 @@ namespace MadClass
     public class MadData
     {
         /// <summary>
-        /// mNull occupies 0 so that weekday members start at 1; the member names are also used in
+        /// dNull occupies 0 so that weekday members start at 1; the member names are also used in
         /// DagTag file names, so renaming one changes which file is read.
         /// </summary>
         public enum Day
@@ -275,20 +275,20 @@ namespace MadClass
                     }
                     ch.AppendChild(leaf);
                     leaf = doc.CreateNode(XmlNodeType.Element, "Ingreds", "");
-                    foreach (MadIngredClass key in ret.Ingred)
+                    foreach (MadIngredClass ingred in ret.Ingred)
                     {
                         n = doc.CreateNode(XmlNodeType.Element, "Ingred", "");
                         XmlNode l = doc.CreateNode(XmlNodeType.Element, "Key", "");
                         // Plain text rather than CDATA, since an int needs no escaping; Load reads
                         // both forms through InnerText.
-                        l.InnerText = key.Key.ToString();
+                        l.InnerText = ingred.Key.ToString();
                         n.AppendChild(l);
                         l = doc.CreateNode(XmlNodeType.Element, "Antal", "");
-                        ndc = doc.CreateCDataSection(key.Antal);
+                        ndc = doc.CreateCDataSection(ingred.Antal);
                         l.AppendChild(ndc);
                         n.AppendChild(l);
                         l = doc.CreateNode(XmlNodeType.Element, "Type", "");
-                        ndc = doc.CreateCDataSection(key.Type);
+                        ndc = doc.CreateCDataSection(ingred.Type);
                         l.AppendChild(ndc);
                         n.AppendChild(l);
                         leaf.AppendChild(n);
@@ -409,7 +409,7 @@ namespace MadClass
                 doc.Load(_datapath + IngredFilNavn);
                 Ingreds.Clear();
                 XmlAttribute attr;
-                IngredClass ty;
+                IngredClass ingred;
                 foreach (XmlNode child in doc.DocumentElement.ChildNodes)
                 {
                     try
@@ -419,11 +419,11 @@ namespace MadClass
                         // node or bad key makes the indexer or conversion throw, and the catch
                         // skips that one ingredient silently.
                         attr = child.Attributes[0];
-                        ty = new IngredClass();
-                        ty.Key = Convert.ToInt32(attr.Value);
-                        ty.Ingred = child.ChildNodes[0].InnerText;
-                        ty.Notat = child.ChildNodes[1].InnerText;
-                        Ingreds.Add(ty);
+                        ingred = new IngredClass();
+                        ingred.Key = Convert.ToInt32(attr.Value);
+                        ingred.Ingred = child.ChildNodes[0].InnerText;
+                        ingred.Notat = child.ChildNodes[1].InnerText;
+                        Ingreds.Add(ingred);
                     }
                     catch { }
                 }
@@ -437,22 +437,20 @@ namespace MadClass
                 XmlAttribute attr;
                 XmlNode leaf;
                 XmlCDataSection ndc;
-                XmlNode leaf2;
-                XmlCDataSection ndc2;
-                foreach (IngredClass ty in Ingreds)
+                foreach (IngredClass ingred in Ingreds)
                 {
                     ch = doc.CreateNode(XmlNodeType.Element, "INGRED", "");
                     attr = doc.CreateAttribute("Key");
-                    attr.Value = ty.Key.ToString() ;
+                    attr.Value = ingred.Key.ToString();
                     ch.Attributes.Append(attr);
                     leaf = doc.CreateNode(XmlNodeType.Element, "ING", "");
-                    ndc = doc.CreateCDataSection(ty.Ingred);
+                    ndc = doc.CreateCDataSection(ingred.Ingred);
                     leaf.AppendChild(ndc);
                     ch.AppendChild(leaf);
-                    leaf2 = doc.CreateNode(XmlNodeType.Element, "NOTAT", "");
-                    ndc2 = doc.CreateCDataSection(ty.Notat);
-                    leaf2.AppendChild(ndc2);
-                    ch.AppendChild(leaf2);
+                    leaf = doc.CreateNode(XmlNodeType.Element, "NOTAT", "");
+                    ndc = doc.CreateCDataSection(ingred.Notat);
+                    leaf.AppendChild(ndc);
+                    ch.AppendChild(leaf);
                     doc.DocumentElement.AppendChild(ch);
                 }
                 doc.Save(_datapath + IngredFilNavn);
@@ -479,8 +477,8 @@ namespace MadClass
             {
                 string t = "";
                 // When keys repeat, FirstOrDefault returns the first in list order.
-                IngredClass mad = Ingreds.Where(c => c.Key == Convert.ToInt32(akey)).FirstOrDefault();
-                if (mad!=null) t = mad.Ingred;
+                IngredClass ingred = Ingreds.Where(c => c.Key == akey).FirstOrDefault();
+                if (ingred!=null) t = ingred.Ingred;
                 
                 return t;
             }
@@ -489,9 +487,7 @@ namespace MadClass
             /// </summary>
             public IngredClass KeytoIngred(int akey) 
             {            
-                IngredClass mad = Ingreds.Where(c => c.Key == Convert.ToInt32(akey)).FirstOrDefault();
-                if (mad != null) return mad;
-                return null;
+                return Ingreds.Where(c => c.Key == akey).FirstOrDefault();
             }
         }
         public class IngredClass
@@ -528,7 +524,7 @@ namespace MadClass
                 doc.Load(_datapath + MadTagFilNavn);
                 MadTags.Clear();
                 XmlAttribute attr;
-                TagClass ty;
+                TagClass tag;
                 foreach (XmlNode child in doc.DocumentElement.ChildNodes)
                 {
                     try
@@ -536,12 +532,12 @@ namespace MadClass
                         // The key comes from the first attribute; an element lacking one throws on
                         // the indexer and the catch skips that tag.
                         attr = child.Attributes[0];
-                        ty = new TagClass();
-                        ty.Key = Convert.ToInt32(attr.Value);
+                        tag = new TagClass();
+                        tag.Key = Convert.ToInt32(attr.Value);
                         // InnerText of the element, which Save writes as a single CDATA section
                         // holding the tag name.
-                        ty.TagStr = child.InnerText;
-                        MadTags.Add(ty);
+                        tag.TagStr = child.InnerText;
+                        MadTags.Add(tag);
                     }
                     catch { }
                 }
@@ -554,13 +550,13 @@ namespace MadClass
                 XmlNode ch;
                 XmlAttribute attr;
                 XmlCDataSection ndc;
-                foreach (TagClass ty in MadTags)
+                foreach (TagClass tag in MadTags)
                 {
                     ch = doc.CreateNode(XmlNodeType.Element, "TAG", "");
                     attr = doc.CreateAttribute("Key");
-                    attr.Value = ty.Key.ToString();
+                    attr.Value = tag.Key.ToString();
                     ch.Attributes.Append(attr);
-                    ndc = doc.CreateCDataSection(ty.TagStr);
+                    ndc = doc.CreateCDataSection(tag.TagStr);
                     ch.AppendChild(ndc);
                     doc.DocumentElement.AppendChild(ch);
                 }
@@ -584,8 +580,8 @@ namespace MadClass
             public string KeytoStr(int akey)
             {
                 string t="";
-                TagClass mad = MadTags.Where(c => c.Key == Convert.ToInt32(akey)).FirstOrDefault();
-                if (mad!=null) t = mad.TagStr;
+                TagClass tag = MadTags.Where(c => c.Key == akey).FirstOrDefault();
+                if (tag!=null) t = tag.TagStr;
                 
                 return t;
             }
