@@ -340,14 +340,14 @@ namespace MadPlan
             var dtag = new DagTag(Program.datapath, aday);
             var tags = new MadTag(Program.datapath);
             var item = listView1.Items.Add(daystr);
-            var dagten = "";
+            var tagtekst = "";
             foreach (var dagkey in dtag.Tags)
             {
-                TagClass thetag = tags.MadTags.FirstOrDefault(tc => tc.Key == Convert.ToInt32(dagkey));
+                TagClass thetag = tags.MadTags.FirstOrDefault(tc => tc.Key == dagkey);
                 if (thetag != null)
-                    dagten = dagten + (dagten.Length == 0 ? "" : ",") + tags.KeytoStr(dagkey);
+                    tagtekst = tagtekst + (tagtekst.Length == 0 ? "" : ",") + tags.KeytoStr(dagkey);
             }
-            item.SubItems.Add(dagten);
+            item.SubItems.Add(tagtekst);
         }
 
         private void Save()

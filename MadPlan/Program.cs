@@ -20,7 +20,7 @@ namespace MadPlan
         public static bool NewVersion()
         {
             var unc = Properties.Settings.Default.OpdateringsSti;
-            var uu = false;
+            var updatestarted = false;
             var currversion = Application.ProductVersion;
             if (Tools.AutoUpdate.IsNewVersionAvailable(currversion, unc, true, "MadPlan"))
             {
@@ -36,10 +36,10 @@ namespace MadPlan
                     var thefile = Tools.AutoUpdate.GetUpdateFile(unc, "MadPlan");
                     var procstarter = new System.Diagnostics.Process {StartInfo = {FileName = thefile}};
                     procstarter.Start();
-                    uu = true;
+                    updatestarted = true;
                 }
             }
-            return uu;
+            return updatestarted;
         }
 
         public static string datapath = Application.StartupPath + @"\";
