@@ -10,7 +10,7 @@ using Day = MadClass.MadData.Day;
 
 namespace MadPlan.Tests
 {
-    /// <summary>The jobs as a user does them: through Program, MainForm and DagForm's controls.</summary>
+    /// <summary>What a user does, done through Program, MainForm and DagForm's controls.</summary>
     public class ProgramTests : DataTest
     {
         private static T Find<T>(Form form, string name) where T : Control
